@@ -166,6 +166,8 @@ public class Controller : MonoBehaviour
 	{
 		Debug.Log("GameWin");
         StartCoroutine(wait());
+		GameManager.Instance.startTimer = false;
+		GameManager.Instance.countingStatus = false;
 		gameStatus = "win";
 		GameManager.Instance.gameoverStatus = true;
 		GameObject.Find("wingamesound").audio.Play();
@@ -234,7 +236,7 @@ public class Controller : MonoBehaviour
         choor.SetActive(true);
 		Time.timeScale = 1;
 		AudioListener.pause = false;
-        iTween.MoveTo(dialogBox, iTween.Hash("position", new Vector3(-8, dialogBox.transform.position.y, dialogBox.transform.position.z), "easeType", "islocal", true, iTween.EaseType.easeOutSine, "time", 0.5f, "onComplete", "resetFinalDialog", "oncompletetarget", gameObject));
+        iTween.MoveTo(dialogBox, iTween.Hash("position", new Vector3(-8, dialogBox.transform.localPosition.y, dialogBox.transform.localPosition.z), "islocal", true, "easeType", iTween.EaseType.easeOutSine, "time", 0.5f, "onComplete", "resetFinalDialog", "oncompletetarget", gameObject));
 	}
 	
 	private void mainMenuBtn()

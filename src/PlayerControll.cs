@@ -258,7 +258,7 @@ public class PlayerControll : MonoBehaviour {
 		if (!GameManager.Instance.attackState) {
 			this.animation.Play ("Run");
 			if (!this.audio.isPlaying) {
-				this.audio.clip = this.walkClip;
+				this.audio.clip = this.runClip;
 				this.audio.pitch = 1.0f;
 				this.audio.Play();
 			}

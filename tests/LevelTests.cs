@@ -149,6 +149,8 @@ public class LevelTests
 	[Fact]
 	public void Job6_NextShowsThePreviewFillsTheBarAndLoads()
 	{
+		// Won with 3 s left: the countdown must not end the game while the next level loads.
+		Level.Run(117);
 		Preferences.Instance.Score = GameManager.Instance.levelscoreThreshold;
 		Level.Run(1);
 		Send("NextBtn");
@@ -160,6 +162,7 @@ public class LevelTests
 		Level.Run(0.2f);
 		Assert.False(Active("LoadingBG"));
 		Assert.Equal(2, GameManager.Instance.currentLevel);
+		Assert.Equal(new[] { 4 }, ConsoliAds.Instance.requests);
 	}
 
 	[Fact]
