@@ -53,9 +53,8 @@ public class PlayerControll : MonoBehaviour {
 		if (this.animation["Death"].enabled) {
 			Debug.Log ("Death death");
 		}
-		// The joystick angle comes in radians, so it is converted to degrees, e.g. 0.785 rad *
-		// 57.29578 = 45.
-		float angle = joystickCircle.outputAngleRad * 57.29578f;
+		// The joystick angle comes in radians, so it is converted to degrees, e.g. 0.785 rad is 45.
+		float angle = joystickCircle.outputAngleRad * Mathf.Rad2Deg;
 		float force = joystickCircle.outputForce;
 		//left joystick angle and force		
 

@@ -30,14 +30,13 @@ namespace UnityEngine
 	/// <summary>A rotation; Euler angles apply z, then x, then y, in degrees, as Unity's do.</summary>
 	public struct Quaternion
 	{
-		const float Rad2Deg = 180 / MathF.PI;
 		public float x, y, z, w;
 		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 		public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
 		static Quaternion Axis(float degrees, float ax, float ay, float az)
 		{
-			float half = degrees / Rad2Deg / 2, sin = MathF.Sin(half);
+			float half = degrees / Mathf.Rad2Deg / 2, sin = MathF.Sin(half);
 			return new Quaternion(ax * sin, ay * sin, az * sin, MathF.Cos(half));
 		}
 
@@ -46,8 +45,8 @@ namespace UnityEngine
 
 		/// <summary>Faces forward with the world's up kept up.</summary>
 		public static Quaternion LookRotation(Vector3 forward) => Euler(
-			-MathF.Atan2(forward.y, MathF.Sqrt(forward.x * forward.x + forward.z * forward.z)) * Rad2Deg,
-			MathF.Atan2(forward.x, forward.z) * Rad2Deg, 0);
+			-MathF.Atan2(forward.y, MathF.Sqrt(forward.x * forward.x + forward.z * forward.z)) * Mathf.Rad2Deg,
+			MathF.Atan2(forward.x, forward.z) * Mathf.Rad2Deg, 0);
 
 		public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
 			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
@@ -82,11 +81,12 @@ namespace UnityEngine
 			}
 		}
 
-		static float Degrees(float radians) => (radians * Rad2Deg % 360 + 360) % 360;
+		static float Degrees(float radians) => (radians * Mathf.Rad2Deg % 360 + 360) % 360;
 	}
 
 	public static class Mathf
 	{
+		public const float Rad2Deg = 57.29578f;
 		public static float Abs(float f) => Math.Abs(f);
 	}
 
