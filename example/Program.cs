@@ -30,6 +30,14 @@ public static class Level
 		for (int i = (int)Math.Round(seconds / Time.fixedDeltaTime); i > 0; i--) Engine.Frame();
 	}
 
+	/// <summary>Holds an arrow key down for that many seconds of frames.</summary>
+	public static void Hold(KeyCode key, float seconds)
+	{
+		Engine.Hold(key, true);
+		Run(seconds);
+		Engine.Hold(key, false);
+	}
+
 	static GameObject Add(string name, float x = 0, float y = 0, float z = 0, bool active = true)
 	{
 		GameObject o = new GameObject(name);
@@ -120,12 +128,7 @@ static class Program
 		switch (w[0])
 		{
 			case "wait": Level.Run(F(w[1])); break;
-			case "key":
-				KeyCode key = Enum.Parse<KeyCode>(w[1] + "Arrow", true);
-				Engine.Hold(key, true);
-				Level.Run(F(w[2]));
-				Engine.Hold(key, false);
-				break;
+			case "key": Level.Hold(Enum.Parse<KeyCode>(w[1] + "Arrow", true), F(w[2])); break;
 			case "stick":
 				Level.joystick.Drag(F(w[1]), F(w[2]));
 				Level.Run(F(w[3]));

@@ -34,13 +34,6 @@ public class LevelTests
 		Assert.Equal(frozen, AudioListener.pause);
 	}
 
-	static void Hold(KeyCode key, float seconds)
-	{
-		Engine.Hold(key, true);
-		Level.Run(seconds);
-		Engine.Hold(key, false);
-	}
-
 	[Fact]
 	public void Job1_CountdownShrinksTheTimeBarAndEndsTheGame()
 	{
@@ -221,11 +214,11 @@ public class LevelTests
 	[Fact]
 	public void Job10_KeysAndJoystickWalkTheAnimal()
 	{
-		Hold(KeyCode.UpArrow, 1);
+		Level.Hold(KeyCode.UpArrow, 1);
 		Near(new Vector3(0, 0, 3), Animal.transform.position, 0.1f);
 		Assert.True(Animal.animation["Walk"].enabled);
 		Assert.Equal("walk", Animal.audio.clip.name);
-		Hold(KeyCode.DownArrow, 1);
+		Level.Hold(KeyCode.DownArrow, 1);
 		Near(Vector3.zero, Animal.transform.position, 0.1f);
 		Vector3 before = Animal.transform.position;
 		Level.joystick.Drag(1, 0);
@@ -243,7 +236,7 @@ public class LevelTests
 	public void WeakOrBoundaryJoystickFallsThroughToTheKeys(float x, float y, KeyCode key)
 	{
 		Level.joystick.Drag(x, y);
-		Hold(key, 0.5f);
+		Level.Hold(key, 0.5f);
 		Level.joystick.Release();
 		Assert.Equal(key == KeyCode.UpArrow, Animal.transform.position.z > 1);
 		Assert.Equal(key == KeyCode.DownArrow, Animal.transform.position.z < -1);
@@ -278,7 +271,7 @@ public class LevelTests
 	public void AttackStateAndFastRunBlockTheAnimal()
 	{
 		GameManager.Instance.attackState = true;
-		Hold(KeyCode.UpArrow, 0.5f);
+		Level.Hold(KeyCode.UpArrow, 0.5f);
 		Animal.SendMessage("BtnAttackDown");
 		Level.Run(0.5f);
 		GameManager.Instance.attackState = false;
@@ -293,7 +286,7 @@ public class LevelTests
 	public void Job12_DeadAnimalIgnoresKeysJoystickAndButton()
 	{
 		Animal.SendMessage("AnimalDied", true);
-		Hold(KeyCode.UpArrow, 0.5f);
+		Level.Hold(KeyCode.UpArrow, 0.5f);
 		Level.joystick.Drag(1, 0);
 		Level.Run(0.5f);
 		Animal.SendMessage("BtnAttackDown");
